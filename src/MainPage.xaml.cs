@@ -673,6 +673,11 @@ namespace PhoneDirect3DXamlAppInterop
 
         public string getInAppPrice(int id)
         {
+            ProductListing listing;
+            if (product != null && product.TryGetValue(id.ToString(), out listing))
+            {
+                return listing.FormattedPrice;
+            }
             return "";
         }
 
