@@ -5,17 +5,7 @@ using PhoneDirect3DXamlAppComponent.CppToCsHelper;
 
 namespace Windows.Foundation
 {
-    public struct Size
-    {
-        public Size(double width, double height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public double Width { get; }
-        public double Height { get; }
-    }
+    public readonly record struct Size(double Width, double Height);
 }
 
 namespace PhoneDirect3DXamlAppComponent
@@ -135,10 +125,7 @@ namespace PhoneDirect3DXamlAppComponent.CsToCppWrapper
         public void completePurchaseWrapper(int item) => Report.Engine(item.ToString());
     }
 
-    public class gameGUIWrapper
-    {
-        public void endOfTrialVersionWrapper() => Report.Engine();
-    }
+    public class gameGUIWrapper { public void endOfTrialVersionWrapper() => Report.Engine(); }
 
     public class ShopLayerWrapper
     {

@@ -16,10 +16,7 @@ namespace Facebook
 
         public FacebookClient() { }
 
-        public FacebookClient(string accessToken)
-        {
-            m_accessToken = accessToken;
-        }
+        public FacebookClient(string accessToken) { m_accessToken = accessToken; }
 
         public event EventHandler<FacebookApiEventArgs> GetCompleted, PostCompleted;
 

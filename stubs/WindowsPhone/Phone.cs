@@ -64,10 +64,7 @@ namespace Microsoft.Phone.Controls
 
     public class OrientationChangedEventArgs : EventArgs
     {
-        internal OrientationChangedEventArgs(PageOrientation orientation)
-        {
-            Orientation = orientation;
-        }
+        internal OrientationChangedEventArgs(PageOrientation orientation) { Orientation = orientation; }
 
         public PageOrientation Orientation { get; }
     }
@@ -162,15 +159,9 @@ namespace Microsoft.Phone.Info
 
 namespace Microsoft.Phone.Tasks
 {
-    public class MarketplaceDetailTask
-    {
-        public void Show() => Report.Line("phone", "marketplace: this app's detail page");
-    }
+    public class MarketplaceDetailTask { public void Show() => Report.Line("phone", "marketplace: this app's detail page"); }
 
-    public class MarketplaceReviewTask
-    {
-        public void Show() => Report.Line("phone", "marketplace: review this app");
-    }
+    public class MarketplaceReviewTask { public void Show() => Report.Line("phone", "marketplace: review this app"); }
 
     public class WebBrowserTask
     {

@@ -34,15 +34,9 @@ namespace System.Windows
             Xaml.Fill(component, component, Xaml.Read(component.GetType().Assembly, resourceLocator.OriginalString.Split(";component/")[1]));
     }
 
-    public class Deployment : DependencyObject
-    {
-        public static Deployment Current { get; } = new Deployment();
-    }
+    public class Deployment : DependencyObject { public static Deployment Current { get; } = new Deployment(); }
 
-    public class DependencyObject
-    {
-        public Dispatcher Dispatcher { get; } = new Dispatcher();
-    }
+    public class DependencyObject { public Dispatcher Dispatcher { get; } = new Dispatcher(); }
 
     public class UIElement : DependencyObject
     {
@@ -106,10 +100,7 @@ namespace System.Windows
 
 namespace System.Windows.Interop
 {
-    public class SilverlightHost
-    {
-        public Content Content { get; } = new Content();
-    }
+    public class SilverlightHost { public Content Content { get; } = new Content(); }
 
     public class Content
     {
@@ -141,10 +132,7 @@ namespace System.Windows.Controls
 {
     public class Panel : FrameworkElement
     {
-        public Panel()
-        {
-            Children = new UIElementCollection(this);
-        }
+        public Panel() { Children = new UIElementCollection(this); }
 
         public UIElementCollection Children { get; }
     }
@@ -153,10 +141,7 @@ namespace System.Windows.Controls
     {
         private readonly Panel m_owner;
 
-        internal UIElementCollection(Panel owner)
-        {
-            m_owner = owner;
-        }
+        internal UIElementCollection(Panel owner) { m_owner = owner; }
 
         protected override void InsertItem(int index, UIElement item)
         {
@@ -239,10 +224,7 @@ namespace System.Windows.Input
 
     public class KeyEventArgs : EventArgs
     {
-        internal KeyEventArgs(Key key)
-        {
-            Key = key;
-        }
+        internal KeyEventArgs(Key key) { Key = key; }
 
         public Key Key { get; }
         public bool Handled { get; set; }
@@ -253,10 +235,7 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        internal NavigationEventArgs(Uri uri)
-        {
-            Uri = uri;
-        }
+        internal NavigationEventArgs(Uri uri) { Uri = uri; }
 
         public Uri Uri { get; }
     }
