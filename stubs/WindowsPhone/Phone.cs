@@ -183,7 +183,8 @@ namespace System.IO.IsolatedStorage
         {
             foreach (string line in File.Exists(s_path) ? File.ReadAllLines(s_path) : new string[0])
             {
-                m_values[line.Split('=', 2)[0]] = line.Split('=', 2)[1];
+                string[] pair = line.Split('=', 2);
+                m_values[pair[0]] = pair[1];
             }
         }
 
