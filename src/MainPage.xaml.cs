@@ -84,6 +84,7 @@ namespace PhoneDirect3DXamlAppInterop
 			}
             if (getScaleFactor() != 100)
             {
+                m_mainpage.OrientationChanged -= PhoneApplicationPage_OrientationChanged;
                 m_mainpage.OrientationChanged +=new EventHandler<OrientationChangedEventArgs>(PhoneApplicationPage_OrientationChanged);
             }
         }
