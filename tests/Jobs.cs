@@ -1,4 +1,4 @@
-// One test a job (../shared/DESIGN.md "The jobs"), through App, the frame and MainPage as the phone joins them,
+// What the C# side does for the game, through App, the frame and MainPage as the phone joins them,
 // reading the stand-ins' report lines. The stand-ins hold static state: no parallel runs.
 using System;
 using System.IO;
