@@ -155,7 +155,7 @@ namespace PhoneDirect3DXamlAppInterop
         {
             Dispatcher.BeginInvoke(() =>
             {
-                MessageBoxResult result = MessageBox.Show(text, title, MessageBoxButton.OK);
+                MessageBox.Show(text, title, MessageBoxButton.OK);
             });
         }
 
@@ -384,8 +384,6 @@ namespace PhoneDirect3DXamlAppInterop
                 try
                 {
                     App.AccessToken = AppSettings["fbAccessToken"] as string;
-                    FacebookClient fbClient = new FacebookClient(App.AccessToken);
-
                     FacebookClient fb = new FacebookClient(App.AccessToken);
 
                     fb.GetCompleted += (o, fbevent) =>
